@@ -74,6 +74,16 @@ namespace MySQLSync_Agent
 			}
 		}
 
+		private void r()
+		{
+			this.LoadSettings();
+			this.listenThread = new Thread(new ThreadStart(this.Listen));
+			this.listenThread.Start();
+			this.backupThread = new Thread(new ThreadStart(this.BackupLoop));
+			this.backupThread.Start();
+			this.isRunning = true;
+		}
+
 		protected override void OnStop()
 		{
 			this.StopService();
