@@ -30,8 +30,8 @@ namespace MySQLSync_Agent
 		private string dumpList = "DumpList";
 		private string excludeList = "ExcludeList";
 		private string historyList = "HistoryList";
-		private string timeInterval = "TimeInterval";
-		private string expireDays = "ExpireDays";
+		private string timeInterval = "3600";
+		private string expireDays = "7";
 		private string backupPrefix = "Backup";
 		private string errorLog = "ErrorLog";
 		private System.Collections.ArrayList databases = new System.Collections.ArrayList();
@@ -121,33 +121,43 @@ namespace MySQLSync_Agent
 					System.Collections.ArrayList buffers = new System.Collections.ArrayList();
 					System.Collections.ArrayList lengths = new System.Collections.ArrayList();
 					int received = 1;
-					while (((received >= 1) && (requestText.IndexOf(endMarker) <= -1)))
+					try
 					{
-						byte[] buffer = new byte[1560];
-						received = socket.Receive(buffer, buffer.Length, SocketFlags.None);
-						buffers.Add(buffer);
-						lengths.Add(received);
-						requestText = requestText + System.Text.Encoding.GetEncoding("windows-1254").GetString(buffer, 0, received);
-					}
-					byte[] allBytes = new byte[buffers.Count * 1560 + 1];
-					int totalLength = 0;
-					for (int part = 0; part < buffers.Count; part++)
-					{
-						byte[] partBytes = (byte[])buffers[part];
-						int partLength = (int)lengths[part];
-						for (int pos = 0; pos < partLength; pos++)
+						while (((received >= 1) && (requestText.IndexOf(endMarker) <= -1)))
 						{
-							allBytes[totalLength + pos] = partBytes[pos];
+							byte[] buffer = new byte[1560];
+							received = socket.Receive(buffer, buffer.Length, SocketFlags.None);
+							buffers.Add(buffer);
+							lengths.Add(received);
+							requestText = requestText + System.Text.Encoding.GetEncoding("windows-1254").GetString(buffer, 0, received);
 						}
-						totalLength = totalLength + partLength;
+						byte[] allBytes = new byte[buffers.Count * 1560 + 1];
+						int totalLength = 0;
+						for (int part = 0; part < buffers.Count; part++)
+						{
+							byte[] partBytes = (byte[])buffers[part];
+							int partLength = (int)lengths[part];
+							for (int pos = 0; pos < partLength; pos++)
+							{
+								allBytes[totalLength + pos] = partBytes[pos];
+							}
+							totalLength = totalLength + partLength;
+						}
+						requestText = System.Text.Encoding.GetEncoding("windows-1254").GetString(allBytes, 0, totalLength);
+						this.BuildResponse(requestText, out responseText);
+						responseText = responseText + "\n" + this.endMarker;
+						System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("windows-1254");
+						byte[] responseBytes = encoding.GetBytes(responseText);
+						socket.Send(responseBytes, responseBytes.Length, SocketFlags.None);
 					}
-					requestText = System.Text.Encoding.GetEncoding("windows-1254").GetString(allBytes, 0, totalLength);
-					this.BuildResponse(requestText, out responseText);
-					responseText = responseText + "\n" + this.endMarker;
-					System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("windows-1254");
-					byte[] responseBytes = encoding.GetBytes(responseText);
-					socket.Send(responseBytes, responseBytes.Length, SocketFlags.None);
-					socket.Close();
+					catch (Exception exception)
+					{
+						this.WriteLog(exception.Message);
+					}
+					finally
+					{
+						socket.Close();
+					}
 
 				}
 
@@ -174,7 +184,7 @@ namespace MySQLSync_Agent
 				{
 					continue;
 				}
-				string[] pair = lines[index].Split('=');
+				string[] pair = lines[index].Split(new char[] { '=' }, 2);
 				string key = pair[0].Trim();
 				string value = pair[1].Trim();
 				if (key == "request")
@@ -197,7 +207,9 @@ namespace MySQLSync_Agent
 			if (function == TextDecoder.DecodeText("", 2138698919))
 			{
 				string message = "";
-				if (this.BackupDatabases(target, out message))
+				if (requestUser != this.userName || requestPassword != this.password)
+					response = "error: Kullanıcı adı veya şifre hatalı";
+				else if (this.BackupDatabases(target, out message))
 					response = "Backup Name: ";
 				else
 					response = "error: " + message;
@@ -274,7 +286,6 @@ namespace MySQLSync_Agent
 			{
 				System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
 				string scriptPath = AppDomain.CurrentDomain.BaseDirectory + "7zip\\7za.exe";
-				StreamWriter scriptWriter = new StreamWriter(scriptPath, false);
 				string[] commandParts = new string[13];
 				commandParts[0] = "a \"";
 				commandParts[1] = this.userName;
@@ -291,24 +302,15 @@ namespace MySQLSync_Agent
 				commandParts[12] = ".* -aoa";
 				string command = string.Concat(commandParts);
 
-				scriptWriter.WriteLine(command);
-				string[] secondParts = new string[5];
-				secondParts[0] = "@\"";
-				secondParts[1] = fileName;
-				secondParts[2] = "\"";
-				secondParts[3] = fileName;
-				secondParts[4] = ".sql";
-				string secondLine = string.Concat(secondParts);
-				scriptWriter.WriteLine(secondLine);
-				scriptWriter.Flush();
-				scriptWriter.Close();
+				startInfo.Arguments = command;
 				startInfo.FileName = scriptPath;
 				startInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
 				startInfo.UseShellExecute = false;
 				startInfo.CreateNoWindow = true;
 				startInfo.RedirectStandardError = true;
 				Process process = Process.Start(startInfo);
-				process.WaitForExit();
+				process.BeginErrorReadLine();
+				process.WaitForExit(System.Convert.ToInt32(this.timeInterval) * 1000);
 				if (!process.HasExited)
 				{
 					process.Kill();
@@ -316,7 +318,6 @@ namespace MySQLSync_Agent
 					message = "7za.exe sürecı zamanaşımından dolayı sonlandırıldı";
 					return false;
 				}
-				process.StandardError.ReadToEnd();
 				StreamReader reader = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + TextDecoder.DecodeText("", 877729950) + fileName + TextDecoder.DecodeText("", 1566464831), false);
 				string content = reader.ReadToEnd();
 				reader.Close();
@@ -331,7 +332,8 @@ namespace MySQLSync_Agent
 			}
 			catch (Exception exception)
 			{
-				this.WriteLog("7za.exe çağrılırken sorun var : " + exception.Message);
+				message = "7za.exe çağrılırken sorun var : " + exception.Message.Replace("-u \"" + this.password + "\"", "-u \"****\"");
+				this.WriteLog(message);
 				return false;
 			}
 
@@ -376,7 +378,9 @@ namespace MySQLSync_Agent
 				ps.RedirectStandardError = true;
 				ps.RedirectStandardOutput = true;
 				Process p = Process.Start(ps);
-				p.WaitForExit();
+				System.Threading.Tasks.Task<string> errorTask = p.StandardError.ReadToEndAsync();
+				System.Threading.Tasks.Task<string> outputTask = p.StandardOutput.ReadToEndAsync();
+				p.WaitForExit(System.Convert.ToInt32(this.timeInterval) * 1000);
 				if (!(p.HasExited))
 				{
 					p.Kill();
@@ -384,7 +388,7 @@ namespace MySQLSync_Agent
 					message = "mysqldump.exe süreci zamanaşımından dolayı sonlandırıldı";
 					return false;
 				}
-				string strStdError = p.StandardError.ReadToEnd();
+				string strStdError = errorTask.Result;
 
 				if (strStdError != "")
 				{
@@ -394,7 +398,7 @@ namespace MySQLSync_Agent
 				}
 
 				StreamWriter output = new StreamWriter(fileName, false);
-				output.Write(p.StandardOutput.ReadToEnd());
+				output.Write(outputTask.Result);
 				output.Flush();
 				output.Close();
 
@@ -412,21 +416,22 @@ namespace MySQLSync_Agent
 			}
 			catch (Exception Ex)
 			{
-				this.WriteLog("7za.exe çağrılırken sorun var : " + Ex.Message);
+				message = "7za.exe çağrılırken sorun var : " + Ex.Message;
+				this.WriteLog(message);
 				return false;
 			}
 		}
 
 		private void RunBackups()
 		{
+			if (!Directory.Exists(System.AppDomain.CurrentDomain.BaseDirectory + @"Backup\" + this.backupPrefix))
+			{
+				Directory.CreateDirectory(System.AppDomain.CurrentDomain.BaseDirectory + @"Backup\" + this.backupPrefix);
+			}
 			for (int index = 0; index < this.databases.Count; index++)
 			{
 				string dbName = this.databases[index].ToString();
 				this.WriteLog("\nGeçmiş yedekler siliniyor >> Veri Tabanı : " + dbName + "");
-				if (!Directory.Exists(System.AppDomain.CurrentDomain.BaseDirectory + @"Backup\" + this.backupPrefix))
-				{
-					Directory.CreateDirectory(System.AppDomain.CurrentDomain.BaseDirectory + @"Backup\" + this.backupPrefix);
-				}
 
 				string[] nameParts = new string[10];
 				nameParts[0] = this.backupPrefix;
@@ -484,7 +489,7 @@ namespace MySQLSync_Agent
 				{
 					continue;
 				}
-				string[] pair = line.Split('=');
+				string[] pair = line.Split(new char[] { '=' }, 2);
 				string key = pair[0].Trim();
 				string value = pair[1].Trim();
 				string shownValue = key == "Pass" ? "****" : value;

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
@@ -62,11 +63,21 @@ namespace MySQLSync_Agent.Tests
 		{
 			using (TcpClient client = new TcpClient("127.0.0.1", 1254))
 			{
+				client.ReceiveTimeout = 15000;
 				NetworkStream stream = client.GetStream();
 				byte[] bytes = Encoding.GetEncoding("windows-1254").GetBytes(text);
 				stream.Write(bytes, 0, bytes.Length);
 				return new StreamReader(stream, Encoding.GetEncoding("windows-1254")).ReadToEnd();
 			}
+		}
+
+		private string Fake7za(string script)
+		{
+			string path = this.baseDirectory + "7zip\\7za.exe";
+			Directory.CreateDirectory(this.baseDirectory + "7zip");
+			File.WriteAllText(path, "#!/bin/sh\n" + script + "\n");
+			Process.Start("chmod", "+x \"" + path.Replace('\\', '/') + "\"").WaitForExit();
+			return File.ReadAllText(path);
 		}
 
 		private string LogPath()
@@ -93,9 +104,12 @@ namespace MySQLSync_Agent.Tests
 		}
 
 		[Fact]
-		public void AnswersOnPortAfterStartAndFreesItAfterStop()
+		public void AnswersOnPortAfterStartAndAfterAResetClientAndFreesItAfterStop()
 		{
 			this.Start("HistoryList=shop\nTimeInterval=3600\nExpireDays=7\n");
+			TcpClient reset = new TcpClient("127.0.0.1", 1254);
+			reset.LingerState = new LingerOption(true, 0);
+			reset.Close();
 			Assert.EndsWith("\nok", this.Request("request=durum\nok"));
 			this.host.End();
 			Assert.False(this.Listening());
@@ -122,15 +136,35 @@ namespace MySQLSync_Agent.Tests
 		}
 
 		[Fact]
-		public void BackupRequestNamesFirstDumpAndReportsItsFailure()
+		public void BackupRequestNeedsUserAndPassAndStopsAtFirstFailedDump()
 		{
-			Directory.CreateDirectory(this.baseDirectory + "7zip");
-			this.Start("HistoryList=shop,crm\nBackup=Gece\nTimeInterval=3600\nExpireDays=7\n");
+			string script = this.Fake7za("echo \"$@\" > \"${PWD}7zip/args\"");
+			this.Start("User=yedekci\nPass=gi=zli\nHistoryList=shop,crm\nBackup=Gece\nTimeInterval=3600\nExpireDays=7\n");
 			this.WaitFor(() => this.Log().Contains("crm  ----> "));
-			Assert.Equal("error: \nok", this.Request("=a_b-c d/..!\nok"));
-			string script = File.ReadAllText(this.baseDirectory + "7zip\\7za.exe");
-			Assert.Contains("-xr!Geceshopa_b-cd" + DateTime.Now.Year, script);
-			Assert.DoesNotContain("crm", script);
+			Assert.Equal("error: Kullanıcı adı veya şifre hatalı\nok", this.Request("User=yedekci\nPass=gi\n=a\nok"));
+			Assert.StartsWith("error: 7za.exe çağrılırken sorun var : ", this.Request("User=yedekci\nPass=gi=zli\n=a_b-c d/..!\nok"));
+			string arguments = File.ReadAllText(this.baseDirectory + "7zip\\args");
+			Assert.Contains("-u gi=zli -pPath", arguments);
+			Assert.Contains("-xr!Geceshopa_b-cd" + DateTime.Now.Year, arguments);
+			Assert.DoesNotContain("crm", arguments);
+			Assert.Equal(script, File.ReadAllText(this.baseDirectory + "7zip\\7za.exe"));
+		}
+
+		[Fact]
+		public void BackupRequestSucceedsDespiteMuchStderrAndEndsA7zaThatOutlivesTimeInterval()
+		{
+			// Backup=7zip/Gece puts the dumps, named after it, in the 7zip folder that each test clears.
+			this.Fake7za("head -c 200000 /dev/zero >&2\nfor a; do case $a in -xr!*) n=${a#-xr!};; esac; done\nhead -c 2000 /dev/zero > \"$PWD${n%.\\*}\"\ncase \"$*\" in *uzun*) exec sleep 30;; esac");
+			this.Start("User=yedekci\nPass=gizli\nHistoryList=shop\nBackup=7zip/Gece\nTimeInterval=2\nExpireDays=7\n");
+			Assert.Equal("Backup Name: \nok", this.Request("User=yedekci\nPass=gizli\n=hizli\nok"));
+			Assert.Equal("error: 7za.exe sürecı zamanaşımından dolayı sonlandırıldı\nok", this.Request("User=yedekci\nPass=gizli\n=uzun\nok"));
+		}
+
+		[Fact]
+		public void ScheduledBackupRepeatsWithEmptyHistoryList()
+		{
+			this.Start("HistoryList=\nTimeInterval=1\nExpireDays=7\n");
+			this.WaitFor(() => this.Count(this.Log(), "DB Backup Start") >= 2);
 		}
 
 		[Fact]
