@@ -66,7 +66,7 @@ namespace MySQLSync_Agent
 		{
 			try
 			{
-				this.r();
+				this.StartService();
 			}
 			catch (Exception exception)
 			{
@@ -74,7 +74,7 @@ namespace MySQLSync_Agent
 			}
 		}
 
-		private void r()
+		private void StartService()
 		{
 			this.LoadSettings();
 			this.listenThread = new Thread(new ThreadStart(this.Listen));
