@@ -568,7 +568,7 @@ namespace MySQLSync_Agent
 			reader.Close();
 		}
 
-		private void WriteLog(string x)
+		private void WriteLog(string message)
 		{
 			try
 			{
@@ -582,10 +582,8 @@ namespace MySQLSync_Agent
 				DateTime today = DateTime.Today;
 				arrObject[2] = today.Year;
 				arrObject[3] = @"_";
-				today = DateTime.Today;
 				arrObject[4] = today.Month;
 				arrObject[5] = @"_";
-				today = DateTime.Today;
 				arrObject[6] = today.Day;
 				arrObject[7] = ".txt";
 				string logPath = string.Concat(arrObject);
@@ -594,7 +592,7 @@ namespace MySQLSync_Agent
 				arrObject[0] = "Hata OluÅŸtu (";
 				arrObject[1] = DateTime.Now;
 				arrObject[2] = ") --> ";
-				arrObject[3] = x;
+				arrObject[3] = message;
 				arrObject[4] = "\n\n\n";
 				string entry = string.Concat(arrObject);
 				writer.Write(entry);
