@@ -285,7 +285,7 @@ namespace MySQLSync_Agent
 			try
 			{
 				System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo();
-				string scriptPath = AppDomain.CurrentDomain.BaseDirectory + "7zip\\7za.exe";
+				string sevenZipPath = AppDomain.CurrentDomain.BaseDirectory + "7zip\\7za.exe";
 				string[] commandParts = new string[13];
 				commandParts[0] = "a \"";
 				commandParts[1] = this.userName;
@@ -303,7 +303,7 @@ namespace MySQLSync_Agent
 				string command = string.Concat(commandParts);
 
 				startInfo.Arguments = command;
-				startInfo.FileName = scriptPath;
+				startInfo.FileName = sevenZipPath;
 				startInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
 				startInfo.UseShellExecute = false;
 				startInfo.CreateNoWindow = true;
