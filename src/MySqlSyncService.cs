@@ -123,7 +123,7 @@ namespace MySQLSync_Agent
 					int received = 1;
 					try
 					{
-						while (((received >= 1) && (requestText.IndexOf(endMarker) <= -1)))
+						while (received >= 1 && requestText.IndexOf(endMarker) <= -1)
 						{
 							byte[] buffer = new byte[1560];
 							received = socket.Receive(buffer, buffer.Length, SocketFlags.None);
@@ -146,8 +146,7 @@ namespace MySQLSync_Agent
 						requestText = System.Text.Encoding.GetEncoding("windows-1254").GetString(allBytes, 0, totalLength);
 						this.BuildResponse(requestText, out responseText);
 						responseText = responseText + "\n" + this.endMarker;
-						System.Text.Encoding encoding = System.Text.Encoding.GetEncoding("windows-1254");
-						byte[] responseBytes = encoding.GetBytes(responseText);
+						byte[] responseBytes = System.Text.Encoding.GetEncoding("windows-1254").GetBytes(responseText);
 						socket.Send(responseBytes, responseBytes.Length, SocketFlags.None);
 					}
 					catch (Exception exception)
